@@ -1,0 +1,8 @@
+namespace GarriNia
+{
+    public interface IMenuContent
+    {
+        void Show();
+        void Hide();
+    }
+}

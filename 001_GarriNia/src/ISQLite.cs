@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace GarriNia
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+        SQLiteConnection ResetConnection();
+    }
+}

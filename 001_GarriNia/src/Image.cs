@@ -1,0 +1,12 @@
+using FFImageLoading.Forms;
+using Xamarin.Forms;
+
+namespace GarriNia
+{
+    public class Image : CachedImage
+    {
+        public Image()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GarriNia
+{
+    public class Switch : Xamarin.Forms.Switch
+    {
+
+        public Switch()
+        {
+            Effects.Add(Xamarin.Forms.Effect.Resolve("Evtalin.BlueSwitchEffect"));
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Android.Content;
+using Android.Graphics;
+using GarriNia.Droid;
+
+[assembly:ExportRenderer(typeof(CustomTextView), typeof(CustomTextViewRenderer))]
+namespace GarriNia.Droid
+{
+	public class CustomTextViewRenderer : LabelRenderer
+	{
+		protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+		{
+			base.OnSizeChanged(w, h, oldw, oldh);
+
+			if(Element.HeightRequest < 0)
+			{
+				Control.SetMaxLines(100);
+				return;
+			}
+			int newMaxLine = h / Control.LineHeight;
+			Control.SetMaxLines(newMaxLine);
+		}
+	}
+}
