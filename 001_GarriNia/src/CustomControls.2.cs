@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Plugin.System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

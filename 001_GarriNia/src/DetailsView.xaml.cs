@@ -12,7 +12,7 @@ using Xamarin.Essentials;
 namespace GarriNia
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class DetailsView : ScrollView
+    public partial class DetailsView : Xamarin.Forms.ScrollView
     {
         private VideoModel video;
         private VideoSeriesModel containingSeries;
@@ -90,7 +90,7 @@ namespace GarriNia
                 if(!infoService.HasWifiConnection())
                 {
                     bool shouldContinue = await Application.Current.MainPage.Navigation.NavigationStack[0].
-                        DisplayAlert("No Wifi Detected".GetTranslationString(),
+                        DisplayAlert("No WiFi detected".GetTranslationString(),
                         "Continuing without wifi MESSAGE".GetTranslationString(),
                         "Yes".GetTranslationString(),
                         "No".GetTranslationString());

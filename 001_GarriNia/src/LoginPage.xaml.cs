@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Auth;
 using System.Security.Cryptography;
-using GarriNia.Controllers;
 using Microsoft.AppCenter.Analytics;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Push;

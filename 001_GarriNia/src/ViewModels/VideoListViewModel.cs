@@ -2,7 +2,6 @@
  * Exposes the video series list held by VideoStore.VideoData through an instance property.
  */
 using System.Collections.Generic;
-using GarriNia.Models;
 using GarriNia.Services;
 using GarriNia.Views;
 using GarriNia.ViewModels;

@@ -81,7 +81,7 @@ namespace GarriNia.Views
                 }
                 if (!hasWifiConnection)
                 {
-                    var result = await Application.Current.MainPage.Navigation.NavigationStack[0].DisplayAlert("No Wifi Detected".GetTranslationString(),
+                    var result = await Application.Current.MainPage.Navigation.NavigationStack[0].DisplayAlert("No WiFi detected".GetTranslationString(),
                     "Continuing without wifi MESSAGE".GetTranslationString(),
                     "Yes".GetTranslationString(),
                     "No".GetTranslationString());

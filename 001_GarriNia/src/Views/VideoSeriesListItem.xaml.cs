@@ -200,7 +200,7 @@ namespace GarriNia.Views
 				else if (!hasWifi)
 				{
 					var answer = await App.Current.MainPage.Navigation.NavigationStack[0].DisplayAlert(
-						TranslateExtension.GetTranslationString("No Wifi Detected"),
+						TranslateExtension.GetTranslationString("No WiFi detected"),
 						TranslateExtension.GetTranslationString("Continuing without wifi MESSAGE"),
 						TranslateExtension.GetTranslationString("Yes"),
 						TranslateExtension.GetTranslationString("No")
