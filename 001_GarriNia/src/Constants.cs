@@ -13,9 +13,10 @@ namespace GarriNia
         public static readonly double TOOLBAR_HEIGHT_WITHOUT_SAFEAREA = 56;
         public static readonly double TOOLBAR_HEIGHT = TOOLBAR_HEIGHT_WITHOUT_SAFEAREA + SAFE_AREA_TOP;
 
-        public static readonly double VIDEO_SIZE_RATIO = 16.0 / 9.0;
+        // height over width of a 16:9 video
+        public static readonly double VIDEO_SIZE_RATIO = 9.0 / 16.0;
         public static readonly double VIDEO_THUMBNAIL_WIDTH = 128;
-        public static readonly double VIDEO_THUMBNAIL_HEIGHT = VIDEO_THUMBNAIL_WIDTH / VIDEO_SIZE_RATIO;
+        public static readonly double VIDEO_THUMBNAIL_HEIGHT = VIDEO_THUMBNAIL_WIDTH * VIDEO_SIZE_RATIO;
 
         public static double? _usableScreenHeight;
         public static double usableScreenHeight

@@ -77,13 +77,13 @@ namespace GarriNia
         public VideoPlayer.LoadState LoadingState 
         { 
             get { return _loadingState; }
-            // The event fires before _loadingState is assigned, so handlers that read LoadingState
-            // still see the old state; it fires even when the value is unchanged.
+            // The event fires after _loadingState is assigned, so handlers read the new state; it
+            // fires even when the value is unchanged.
             set 
             {
+                _loadingState = value;
                 if (LoadingStateChanged != null)
                     LoadingStateChanged(this, EventArgs.Empty);
-                _loadingState = value;
             }    
         }
 
@@ -199,16 +199,15 @@ namespace GarriNia
                 }
                 catch (Exception)
                 {
-                    // On failure sourceUrl keeps its previous value; the return inside this lambda
-                    // only ends the lambda.
+                    // On failure the alert is shown and the unreachable source is not applied.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         Application.Current.MainPage.DisplayAlert("Video Unavailable", Helpers.TranslateExtension.GetTranslationString("Video unavailable MESSAGE"), Helpers.TranslateExtension.GetTranslationString("OK"));
-                        return;
                     });
+                    return;
                 }
             }
-            // Every branch above reaches this update, which runs on the main thread, resets
+            // Every other branch above reaches this update, which runs on the main thread, resets
             // isPlaying and takes totalPlaybackTime from durationSeconds.
             Device.BeginInvokeOnMainThread(() =>
             {

@@ -18,7 +18,7 @@ namespace GarriNia {
         private static DatabaseAccessor database = new DatabaseAccessor();
         public static TrainingVideoSeriesResponseData VideoData;
         private static Uri baseAddress { get {
-                return new Uri("https://www.videoportal.example/api/");
+                return new Uri(Environment.GetEnvironmentVariable("GARRINIA_API_URL") ?? "https://www.videoportal.example/api/");
             }
         }
 
@@ -208,8 +208,9 @@ namespace GarriNia {
             List<VideoModel> vids = new List<VideoModel>();
             try {
                 foreach(var id in series.MediaSeriesVideoIds) {
-                    var vid = VideoData.Videos.First(v => v.id == (int)id);
-                    vids.Add(vid);
+                    var vid = VideoData.Videos.FirstOrDefault(v => v.id == (int)id);
+                    if(vid != null)//expired videos are dropped from Videos, not from their series
+                        vids.Add(vid);
                 }
             } catch(Exception e) {
                 throw e;
