@@ -5,8 +5,16 @@ using Xamarin.Forms;
 using GarriNia.Droid;
 using System.Reflection;
 
+[assembly: ExportRenderer(typeof(GarriNia.Label_Black), typeof(CustomFontLabel_Black_Droid))]
+[assembly: ExportRenderer(typeof(GarriNia.Label), typeof(SimpleLabelRenderer))]
+[assembly: ExportRenderer(typeof(GarriNia.Label_Light), typeof(SimpleLabelRenderer))]
+[assembly: ExportRenderer(typeof(GarriNia.Label_Bold), typeof(SimpleLabelRenderer))]
+[assembly: ExportRenderer(typeof(GarriNia.FormattedLabel), typeof(FormattedLabelRenderer))]
+
 namespace GarriNia.Droid
 {
+	using Label = Xamarin.Forms.Label; // GarriNia.Label would hide it here
+
 	public class CustomFontLabel_Black_Droid : LabelRenderer
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)

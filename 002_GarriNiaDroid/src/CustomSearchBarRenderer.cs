@@ -4,6 +4,9 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Views;
 using GarriNia.Helpers;
+using GarriNia.Droid;
+
+[assembly: ExportRenderer(typeof(GarriNia.SegmentedControl), typeof(CustomSearchBarRenderer))]
 
 namespace GarriNia.Droid
 {

@@ -4,10 +4,10 @@ using Android.Content;
 using Android.Graphics;
 using GarriNia.Droid;
 
-[assembly:ExportRenderer(typeof(CustomTextView), typeof(CustomTextViewRenderer))]
+[assembly:ExportRenderer(typeof(GarriNia.Label_Regular), typeof(CustomTextViewRenderer))]
 namespace GarriNia.Droid
 {
-	public class CustomTextViewRenderer : LabelRenderer
+	public class CustomTextViewRenderer : CustomFontLabel_Regular_Droid
 	{
 		protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
 		{

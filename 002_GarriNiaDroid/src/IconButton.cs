@@ -6,7 +6,7 @@ using Android.Graphics;
 using Android.Views;
 using GarriNia.Droid;
 
-[assembly:ExportRenderer(typeof(GarriNia.IconButton), typeof(GarriNia.Droid.IconButton))]
+[assembly:ExportRenderer(typeof(GarriNia.IconButton), typeof(GarriNia.Droid.IconButton_Droid))]
 namespace GarriNia.Droid
 {
 	public class IconButton : ButtonRenderer

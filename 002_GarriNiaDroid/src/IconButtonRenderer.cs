@@ -3,8 +3,13 @@ using Xamarin.Forms.Platform.Android;
 using GarriNia.Droid;
 using Android.Graphics;
 
+[assembly: ExportRenderer(typeof(GarriNia.IconLabel), typeof(IconLabel_Droid))]
+
 namespace GarriNia.Droid
 {
+    using Button = Xamarin.Forms.Button; // GarriNia.Button and GarriNia.Label would hide them here
+    using Label = Xamarin.Forms.Label;
+
     public class IconButton_Droid : ButtonRenderer
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Button> e)

@@ -8,7 +8,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace GarriNia.Droid
 {
-    [Activity(Label = "EvtalinTraining", Icon = "@drawable/appIcon", Theme = "@style/MyTheme", LaunchMode = LaunchMode.SingleInstance, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "EvtalinTraining", MainLauncher = true, Icon = "@drawable/appicon", Theme = "@style/MyTheme", LaunchMode = LaunchMode.SingleInstance, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : FormsAppCompatActivity
     {
         public static Typeface semiBoldFont;

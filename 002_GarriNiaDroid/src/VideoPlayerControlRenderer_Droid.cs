@@ -8,7 +8,7 @@ using GarriNia.Droid;
 using static Android.Media.MediaPlayer;
 using Android.Media;
 
-[assembly: ExportRenderer(typeof(VideoPlayerControl), typeof(VideoPlayerControlRenderer_Droid))]
+[assembly: ExportRenderer(typeof(GarriNia.VideoPlayerView), typeof(VideoPlayerControlRenderer_Droid))]
 
 namespace GarriNia.Droid
 {
@@ -92,7 +92,7 @@ namespace GarriNia.Droid
 						parent.totalPlaybackTime = player.Duration / 1000;
 					}
 					parent.SetCurrentPlaybackTime(player.CurrentPosition / 1000);
-					if (parent.LoadingState == VideoPlayer.LoadState.Ready)
+					if (parent.LoadingState == VideoPlayer.LoadState.Playable)
 					{
 						parent.SetLoading(false);
 					}

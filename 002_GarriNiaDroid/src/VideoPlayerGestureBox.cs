@@ -5,7 +5,7 @@ using Xamarin.Forms.Platform.Android;
 using GarriNia.Droid;
 using static Android.Views.GestureDetector;
 
-[assembly: ExportRenderer(typeof(VideoPlayerGestureBox), typeof(VideoPlayerGestureBox_Droid))]
+[assembly: ExportRenderer(typeof(GarriNia.PlaybackControls), typeof(VideoPlayerGestureBox_Droid))]
 
 namespace GarriNia.Droid
 {
