@@ -46,9 +46,9 @@ namespace GarriNia
             {
                 detailsCanvasHeight = Constants.DEVICE_WIDTH - videoCanvasHeight;
             }
-            this.Children.Add(details, new Rectangle(0, videoCanvasHeight + Constants.SAFE_AREA_TOP, 1, detailsCanvasHeight), AbsoluteLayoutFlags.All);
+            this.Children.Add(details, new Rectangle(0, videoCanvasHeight + Constants.SAFE_AREA_TOP, 1, detailsCanvasHeight), AbsoluteLayoutFlags.WidthProportional);
             this.Children.Add(videoBorder, new Rectangle(-1, -1, Constants.DEVICE_WIDTH + 2, videoCanvasHeight + 2), AbsoluteLayoutFlags.None);
-            this.Children.Add(videoPlayer, new Rectangle(0, Constants.SAFE_AREA_TOP, 1, videoCanvasHeight), AbsoluteLayoutFlags.All);
+            this.Children.Add(videoPlayer, new Rectangle(0, Constants.SAFE_AREA_TOP, 1, videoCanvasHeight), AbsoluteLayoutFlags.WidthProportional);
 
 
         }
