@@ -23,6 +23,19 @@ namespace GarriNia.Tests
             Phone.Start(Home);
         }
 
+        // Signs in from a first start and acknowledges the disclaimer: the home page is shown.
+        protected void SignIn(string user = "alice", string password = "valve-123")
+        {
+            StartFirstTime();
+            Phone.Tap("<EEBA>");
+            Phone.Type("Username", user);
+            Phone.Type("Password", password);
+            Phone.Tap("Sign In");
+            See("Acknowledge");
+            Phone.Tap("Acknowledge");
+            See("Show Downloaded");
+        }
+
         protected void See(string text, double seconds = 10)
         {
             Assert.True(Phone.WaitFor(text, seconds), "Not on the screen: " + text + "\n" + string.Join("\n", Phone.Screen()));
