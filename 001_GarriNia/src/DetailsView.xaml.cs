@@ -71,7 +71,7 @@ namespace GarriNia
             await Share.RequestAsync(new ShareTextRequest
             {
                 Title = data.EmailSubject,
-                Text = data.EmailBody + data.PageUrl
+                Text = data.EmailBody + "\n\n" + data.PageUrl
             });
         }
 
