@@ -32,7 +32,7 @@ namespace GarriNia.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{port}") { UseShellExecute = false });
+            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{port}") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill(true);
             Url = $"http://127.0.0.1:{port}/api/";
             Environment.SetEnvironmentVariable("GARRINIA_API_URL", Url);
