@@ -180,7 +180,7 @@ namespace GarriNia
                     }
                     else
                     {
-                        picker.SelectedItem = currentCulture;
+                        picker.SelectedItem = new CultureInfo(currentCulture.TwoLetterISOLanguageName);
                     }
                 }
             }
