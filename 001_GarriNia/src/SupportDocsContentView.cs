@@ -63,6 +63,9 @@ namespace GarriNia
                 else
                     encodedCredentials = "?AutoAuth=" + System.Net.WebUtility.UrlEncode(encodedCredentials);
 
+                CultureInfoExtended cultureInfoExtended = new CultureInfoExtended(Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName);
+                encodedCredentials += "&langType=" + cultureInfoExtended.LCID.ToString();
+
                 if (address.Contains("#")){
                     int index = address.IndexOf('#');
                     address = address.Substring(0, index) + encodedCredentials + address.Substring(index);
@@ -71,9 +74,7 @@ namespace GarriNia
                     address += encodedCredentials;
                 }
 
-                CultureInfoExtended cultureInfoExtended = new CultureInfoExtended(Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName);
-
-                Xamarin.Forms.Device.OpenUri(new System.Uri(address + "&langType=" + cultureInfoExtended.LCID.ToString()));
+                Xamarin.Forms.Device.OpenUri(new System.Uri(address));
             };
             GestureRecognizers.Add(tapGestureRecognizer);
         }
