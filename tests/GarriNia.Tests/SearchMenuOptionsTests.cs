@@ -18,6 +18,13 @@ namespace GarriNia.Tests
             Phone.Search("Search");
         }
 
+        // Menu entries fade in one after another: wait for the entry, then tap it.
+        void TapWhenShown(string text)
+        {
+            See(text);
+            Phone.Tap(text);
+        }
+
         // The addresses opened after the first `from`, once there are `count` of them (the phone keeps all).
         static string[] UrlsOpened(int from, int count)
         {
@@ -77,15 +84,15 @@ namespace GarriNia.Tests
             int dials = Phone.Dials.Count, emails = Phone.Emails.Count, urls = Phone.OpenedUrls.Count;
             Phone.Tap("AnimatedHamburgerButton");
             Phone.Tap("EVTALIN RESPONSE CENTER");
-            Phone.Tap("1 (800) 555 - 0100");
-            Phone.Tap("arc@company.example");
-            Phone.Tap("https://www.company.example/ARC");
+            TapWhenShown("1 (800) 555 - 0100");
+            TapWhenShown("arc@company.example");
+            TapWhenShown("https://www.company.example/ARC");
             Phone.Tap("EVTALIN RESPONSE CENTER");
             NotSee("arc@company.example");
             Phone.Tap("HEADQUARTERS");
-            Phone.Tap("100 Main St");
+            TapWhenShown("100 Main St");
             Phone.Tap("Support Documents");
-            Phone.Tap("Technical Bulletins");
+            TapWhenShown("Technical Bulletins");
             Assert.Equal(new[] { "18005550100" }, Phone.Dials.Skip(dials));
             Assert.StartsWith("to arc@company.example,", Phone.Emails.Skip(emails).Single());
             Assert.Equal(new[]
