@@ -190,6 +190,27 @@ namespace GarriNia.DeviceStandIn
             Act(text, "tap", null);
         }
 
+        // Taps the entry that shows this text after nth others showing it (0: the first), e.g. a list's nth menu button.
+        public static void Tap(string text, int nth)
+        {
+            ClearNotes();
+            var problem = loop.Invoke(() =>
+            {
+                var item = DeviceStandIn.Screen.Read(true).Where(i => i.Text == text).Skip(nth).FirstOrDefault();
+                if (item == null)
+                {
+                    return "nothing on the screen shows \"" + text + "\" " + (nth + 1) + " times";
+                }
+                DeviceStandIn.Screen.ScrollIntoView(item);
+                return DeviceStandIn.Screen.Act(item, "tap", null);
+            });
+            if (problem != null)
+            {
+                throw new InvalidOperationException(problem);
+            }
+            WaitIdle();
+        }
+
         public static void Type(string text, string value)
         {
             Act(text, "type", value);

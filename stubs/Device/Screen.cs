@@ -1,7 +1,8 @@
 /*
  * Stand-in for the phone's glass: reads what the shown page and any open alert display as a
- * numbered list, and turns touches (tap, type, search, swipe, toggle, pick, slide) on an entry
- * of that list into what Android and the Forms renderers would send the app.
+ * numbered list (a download's progress ring as its percentage), and turns touches (tap, type,
+ * search, swipe, toggle, pick, slide) on an entry of that list into what Android and the Forms
+ * renderers would send the app.
  */
 namespace GarriNia.DeviceStandIn
 {
@@ -218,6 +219,11 @@ namespace GarriNia.DeviceStandIn
             {
                 kind = "tap, swipe down";
                 text = "video controls";
+            }
+            else if (element is CircularProgressControl ring)
+            {
+                kind = "progress";
+                text = "progress ring " + (ring.Progress * 100).ToString("0") + "%";
             }
             else if (element is SwipableAbsoluteLayout)
             {
