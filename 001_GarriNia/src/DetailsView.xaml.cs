@@ -107,6 +107,7 @@ namespace GarriNia
                 await downloadButton.FadeTo(0, 250);
                 downloadButton.IsVisible = false;
 
+                VideoDownloadManager.Instance.DownloadFailed += OnVideoDownloadComplete;
                 VideoDownloadManager.Instance.AddToQueue(video);
             }
             #endregion

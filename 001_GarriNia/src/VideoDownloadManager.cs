@@ -130,6 +130,8 @@ namespace GarriNia
         private void OnDownloadFailed(object sender, EventArgs eventArgs)
         {
             failedCount++;
+            if (DownloadFailed != null)
+                DownloadFailed(sender, EventArgs.Empty);
             OnVideoDownloadComplete(sender, EventArgs.Empty);
         }
     }

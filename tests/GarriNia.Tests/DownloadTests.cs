@@ -188,5 +188,19 @@ namespace GarriNia.Tests
             Phone.Answer("OK");
             NotSee("Download Failed");
         }
+
+        [Fact]
+        public void DetailPageOffersTheDownloadAgainAfterItFailed()
+        {
+            SignIn();
+            Phone.Run(() => VideoStore.VideoData.Videos.First(v => v.key == "valve-removal").key = "no-such-video");
+            Phone.Tap("Removing and Installing Valves");
+            Phone.Answer("OK");
+            Phone.Tap("Download");
+            See("Download Failed", 20);
+            Phone.Answer("OK");
+            See("Download");
+            NotSee("progress ring");
+        }
     }
 }
