@@ -140,26 +140,23 @@ namespace GarriNia.DeviceStandIn
         }
     }
 
+    // The text screen has no status bar to hide, show or tint.
     class StatusBar : IStatusBar
     {
         public void HideStatusBar()
         {
-            Phone.SetStatusBar("hidden");
         }
 
         public void ShowStatusBar()
         {
-            Phone.SetStatusBar("shown");
         }
 
         public void SetStatusBarDark()
         {
-            Phone.SetStatusBar("dark");
         }
 
         public void SetStatusBarLight()
         {
-            Phone.SetStatusBar("light");
         }
     }
 }

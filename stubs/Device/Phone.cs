@@ -32,12 +32,10 @@ namespace GarriNia.DeviceStandIn
         static List<Page> shownPages = new List<Page>();
         static readonly List<Alert> alerts = new List<Alert>();
         static readonly List<string> notes = new List<string>();
-        static readonly List<string> errors = new List<string>();
         static readonly List<ShareTextRequest> shares = new List<ShareTextRequest>();
         internal static readonly List<string> dials = new List<string>();
         internal static readonly List<string> emails = new List<string>();
         internal static readonly List<string> openedUrls = new List<string>();
-        static readonly List<string> statusBar = new List<string>();
 
         // Set when the shown page, an alert or a note changes; the text screen clears it.
         internal static bool Changed;
@@ -278,18 +276,6 @@ namespace GarriNia.DeviceStandIn
             get { lock (gate) { return openedUrls.ToList(); } }
         }
 
-        // Exceptions that reached the main loop (on a phone, they would close the app).
-        public static IList<string> Errors
-        {
-            get { lock (gate) { return errors.ToList(); } }
-        }
-
-        // What the app asked of the status bar, in turn: hidden, shown, dark or light.
-        public static IList<string> StatusBar
-        {
-            get { lock (gate) { return statusBar.ToList(); } }
-        }
-
         internal static void Act(string text, string action, string argument, bool alertsOnly = false)
         {
             ClearNotes();
@@ -325,10 +311,6 @@ namespace GarriNia.DeviceStandIn
             loop = new MainLoop();
             loop.Error += e =>
             {
-                lock (gate)
-                {
-                    errors.Add(e.ToString());
-                }
                 Console.Error.WriteLine("app error: " + e);
                 Note("(app error) " + e.GetType().Name + ": " + e.Message);
             };
@@ -563,14 +545,6 @@ namespace GarriNia.DeviceStandIn
                 list.Add(text);
             }
             Note("(" + what + ") " + text);
-        }
-
-        internal static void SetStatusBar(string state)
-        {
-            lock (gate)
-            {
-                statusBar.Add(state);
-            }
         }
 
         internal static void Note(string line)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using GarriNia.DeviceStandIn;
 using Xamarin.Forms;
 using Xunit;
@@ -38,12 +36,7 @@ namespace GarriNia.Tests
 
         static void WaitUntil(Func<bool> done, string what, double seconds = 20)
         {
-            var watch = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(watch.Elapsed.TotalSeconds < seconds, "Timed out: " + what + "\n" + string.Join("\n", Phone.Screen()));
-                Thread.Sleep(50);
-            }
+            Assert.True(Until(done, seconds), "Timed out: " + what + "\n" + string.Join("\n", Phone.Screen()));
             Phone.WaitIdle();
         }
 

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using GarriNia.DeviceStandIn;
 using Xamarin.Forms;
 using Xunit;
@@ -225,18 +223,6 @@ namespace GarriNia.Tests
         {
             if (Phone.Find("IconButton <EF78>") == null)
                 Phone.Tap("video controls");
-        }
-
-        static bool Until(Func<bool> condition, double seconds)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.Elapsed.TotalSeconds >= seconds)
-                    return false;
-                Thread.Sleep(50);
-            }
-            return true;
         }
     }
 }

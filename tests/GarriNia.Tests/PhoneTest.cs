@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using GarriNia.DeviceStandIn;
 using Xunit;
 
@@ -28,12 +30,30 @@ namespace GarriNia.Tests
         {
             StartFirstTime();
             Phone.Tap("<EEBA>");
-            Phone.Type("Username", user);
-            Phone.Type("Password", password);
-            Phone.Tap("Sign In");
+            SignInWith(user, password);
             See("Acknowledge");
             Phone.Tap("Acknowledge");
             See("Show Downloaded");
+        }
+
+        protected static void SignInWith(string user, string password)
+        {
+            Phone.Type("Username", user);
+            Phone.Type("Password", password);
+            Phone.Tap("Sign In");
+        }
+
+        // Polls the condition until it holds or the seconds run out.
+        protected static bool Until(Func<bool> condition, double seconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds >= seconds)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
         }
 
         protected void See(string text, double seconds = 10)

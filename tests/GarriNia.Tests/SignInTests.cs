@@ -152,13 +152,6 @@ namespace GarriNia.Tests
             Assert.Equal(new[] { 101, 105, 106, 107 }, StoredVideoIds());
         }
 
-        static void SignInWith(string user, string password)
-        {
-            Phone.Type("Username", user);
-            Phone.Type("Password", password);
-            Phone.Tap("Sign In");
-        }
-
         static void Logout()
         {
             Phone.Tap("AnimatedHamburgerButton");
