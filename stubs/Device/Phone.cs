@@ -204,7 +204,7 @@ namespace GarriNia.DeviceStandIn
             });
             if (problem != null)
             {
-                throw new InvalidOperationException(problem);
+                throw new InvalidOperationException(problem + "\n" + string.Join("\n", Screen()));
             }
             WaitIdle();
         }
@@ -292,7 +292,7 @@ namespace GarriNia.DeviceStandIn
             });
             if (problem != null)
             {
-                throw new InvalidOperationException(problem);
+                throw new InvalidOperationException(problem + "\n" + string.Join("\n", Screen()));
             }
             WaitIdle();
         }
