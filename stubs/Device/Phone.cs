@@ -333,7 +333,7 @@ namespace GarriNia.DeviceStandIn
                 DependencyService.Register<IStatusBar, StatusBar>();
                 Registrar.RegisterAll(new Type[0]);
 
-                MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, a) => Open(new Alert
+                MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, a) => Open(page, new Alert
                 {
                     Title = a.Title,
                     Message = a.Message,
@@ -341,7 +341,7 @@ namespace GarriNia.DeviceStandIn
                     Answer = b => a.SetResult(b == a.Accept),
                     Dismiss = () => a.SetResult(false)
                 }));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, a) => Open(new Alert
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, a) => Open(page, new Alert
                 {
                     Title = a.Title,
                     Buttons = (a.Buttons ?? new string[0]).Concat(new[] { a.Destruction, a.Cancel }).Where(b => b != null).ToList(),
@@ -506,8 +506,18 @@ namespace GarriNia.DeviceStandIn
             return page != null && page.SendBackButtonPressed();
         }
 
-        static void Open(Alert alert)
+        static void Open(Page page, Alert alert)
         {
+            // a quit app's pages show no more alerts
+            Element root = page;
+            while (root.Parent != null)
+            {
+                root = root.Parent;
+            }
+            if (root is Application && root != app)
+            {
+                return;
+            }
             lock (gate)
             {
                 alerts.Add(alert);

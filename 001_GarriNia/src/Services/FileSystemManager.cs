@@ -23,6 +23,10 @@ namespace GarriNia.Services
 
         public async void DownloadFile(Uri url, VideoModel video)
         {
+            //cancelled while its link was still being fetched
+            if (!video.IsDownloading)
+                return;
+
             var path = GetVideoPath(video);
             var cancel = new CancellationTokenSource();
             lock (transfers)
