@@ -106,10 +106,11 @@ namespace GarriNia
         }
 
         private float _downloadProgress;
+        // a downloaded video reports its download complete
         [SQLite.Ignore, Newtonsoft.Json.JsonIgnore]
         public float DownloadProgress
         {
-            get { return _downloadProgress; }
+            get { return IsDownloaded && !IsDownloading ? 1 : _downloadProgress; }
             set { _downloadProgress = value; OnPropertyChanged(nameof(DownloadProgress)); }
         }
 

@@ -72,6 +72,11 @@ namespace GarriNia.Tests
             Network("none");
             Phone.Restart();
             See("Show Downloaded", 20);
+            // the list item after its menu button shows the finished icon
+            var items = Phone.Items().ToList();
+            int menu = items.FindIndex(i => i.Kind == "tap" && i.Text == "Inspecting Compressor Valves") + 3;
+            Assert.Equal(Menu, items[menu].Text);
+            Assert.Equal("<E95A>", items[menu + 1].Text);
             Phone.Tap("Removing and Installing Valves");
             See("On Device");
             See("video player: paused");
