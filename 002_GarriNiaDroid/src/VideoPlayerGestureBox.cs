@@ -69,6 +69,8 @@ namespace GarriNia.Droid
 		void HandleTouch(object sender, Android.Views.View.TouchEventArgs e)
 		{
 			_detector.OnTouchEvent(e.Event);
+			// the touch goes on to OnTouchEvent, where Forms' gesture recognizers (swipe down) get it
+			e.Handled = false;
 		}
 
 		void HandleGenericMotion(object sender, Android.Views.View.GenericMotionEventArgs e)
