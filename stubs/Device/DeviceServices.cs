@@ -5,9 +5,7 @@
  */
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Threading;
 
 namespace GarriNia.DeviceStandIn
 {

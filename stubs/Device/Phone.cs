@@ -47,6 +47,12 @@ namespace GarriNia.DeviceStandIn
             get { return IsLandscape ? new Size(Height, Width) : new Size(Width, Height); }
         }
 
+        // The app's personal folder (HOME), as Environment.SpecialFolder.Personal names it.
+        internal static string PersonalFolder
+        {
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify); }
+        }
+
         public static Application App
         {
             get { return app; }
@@ -147,10 +153,7 @@ namespace GarriNia.DeviceStandIn
 
         static ScreenItem Match(List<ScreenItem> items, string text, string action)
         {
-            if (action != null && action != "tap")
-            {
-                items = items.Where(i => Takes(i, action)).ToList();
-            }
+            items = items.Where(i => Takes(i, action)).ToList();
             return items.FirstOrDefault(i => i.Text == text) ?? items.FirstOrDefault(i => i.Text.Contains(text));
         }
 
@@ -158,7 +161,7 @@ namespace GarriNia.DeviceStandIn
         {
             switch (action)
             {
-                case "type": return item.Kind == "entry" || item.Kind == "search";
+                case "type":
                 case "search": return item.Kind == "entry" || item.Kind == "search";
                 case "toggle": return item.Kind == "switch";
                 case "pick": return item.Kind == "picker" || item.Kind == "segments";
@@ -166,21 +169,6 @@ namespace GarriNia.DeviceStandIn
                 case "swipe": return item.Kind.Contains("swipe") || item.Kind == "drag" || item.Kind == "scroll";
                 default: return true;
             }
-        }
-
-        public static bool WaitFor(string text, double seconds = 10)
-        {
-            var watch = Stopwatch.StartNew();
-            while (Find(text) == null)
-            {
-                if (watch.Elapsed.TotalSeconds >= seconds)
-                {
-                    return false;
-                }
-                Thread.Sleep(50);
-            }
-            WaitIdle();
-            return true;
         }
 
         public static void Tap(string text)
@@ -191,22 +179,8 @@ namespace GarriNia.DeviceStandIn
         // Taps the entry that shows this text after nth others showing it (0: the first), e.g. a list's nth menu button.
         public static void Tap(string text, int nth)
         {
-            ClearNotes();
-            var problem = loop.Invoke(() =>
-            {
-                var item = DeviceStandIn.Screen.Read(true).Where(i => i.Text == text).Skip(nth).FirstOrDefault();
-                if (item == null)
-                {
-                    return "nothing on the screen shows \"" + text + "\" " + (nth + 1) + " times";
-                }
-                DeviceStandIn.Screen.ScrollIntoView(item);
-                return DeviceStandIn.Screen.Act(item, "tap", null);
-            });
-            if (problem != null)
-            {
-                throw new InvalidOperationException(problem + "\n" + string.Join("\n", Screen()));
-            }
-            WaitIdle();
+            Act(items => items.Where(i => i.Text == text).Skip(nth).FirstOrDefault(), true,
+                "nothing on the screen shows \"" + text + "\" " + (nth + 1) + " times", "tap", null);
         }
 
         public static void Type(string text, string value)
@@ -223,11 +197,6 @@ namespace GarriNia.DeviceStandIn
         public static void Swipe(string text, string direction)
         {
             Act(text, "swipe", direction);
-        }
-
-        public static void Toggle(string text)
-        {
-            Act(text, "toggle", null);
         }
 
         public static void Pick(string text, string item)
@@ -278,14 +247,20 @@ namespace GarriNia.DeviceStandIn
 
         internal static void Act(string text, string action, string argument, bool alertsOnly = false)
         {
+            Act(items => Match(items.Where(i => !alertsOnly || i.Kind == "answer").ToList(), text, action), !alertsOnly,
+                "nothing on the screen shows \"" + text + "\"" + (action == "tap" ? "" : " that takes " + action), action, argument);
+        }
+
+        // Acts on the entry that pick chooses from the screen (outOfView: with what shown scroll views hold out of view).
+        static void Act(Func<List<ScreenItem>, ScreenItem> pick, bool outOfView, string missing, string action, string argument)
+        {
             ClearNotes();
             var problem = loop.Invoke(() =>
             {
-                var items = DeviceStandIn.Screen.Read(!alertsOnly).Where(i => !alertsOnly || i.Kind == "answer").ToList();
-                var item = Match(items, text, action);
+                var item = pick(DeviceStandIn.Screen.Read(outOfView));
                 if (item == null)
                 {
-                    return "nothing on the screen shows \"" + text + "\"" + (action == "tap" ? "" : " that takes " + action);
+                    return missing;
                 }
                 DeviceStandIn.Screen.ScrollIntoView(item);
                 return DeviceStandIn.Screen.Act(item, action, argument);
@@ -325,7 +300,6 @@ namespace GarriNia.DeviceStandIn
                 Xamarin.Forms.Device.Info = new PhoneInfo();
                 Xamarin.Forms.Device.SetIdiom(TargetIdiom.Phone);
                 Xamarin.Forms.Device.SetFlags(new string[0]);
-                Ticker.SetDefault(new PhoneTicker(loop));
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
                 DependencyService.Register<IDeserializer, PropertiesStore>();
                 DependencyService.Register<IInfoService, InfoService>();
@@ -348,14 +322,7 @@ namespace GarriNia.DeviceStandIn
                     Answer = b => a.SetResult(b),
                     Dismiss = () => a.SetResult(null)
                 }));
-                Share.Requested += request =>
-                {
-                    lock (gate)
-                    {
-                        shares.Add(request);
-                    }
-                    Note("(share sheet) " + request.Title + " | " + (request.Text ?? "").Replace("\n", " / "));
-                };
+                Share.Requested += request => Record(shares, request, "share sheet", request.Title + " | " + (request.Text ?? "").Replace("\n", " / "));
             });
         }
 
@@ -399,7 +366,7 @@ namespace GarriNia.DeviceStandIn
                     Environment.SetEnvironmentVariable("HOME", home);
                 }
                 // the app's personal folder, there from the install on, as on Android
-                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
+                Directory.CreateDirectory(PersonalFolder);
                 lock (gate)
                 {
                     alerts.Clear();
@@ -550,9 +517,14 @@ namespace GarriNia.DeviceStandIn
 
         internal static void Record(List<string> list, string what, string text)
         {
+            Record(list, text, what, text);
+        }
+
+        static void Record<T>(List<T> list, T item, string what, string text)
+        {
             lock (gate)
             {
-                list.Add(text);
+                list.Add(item);
             }
             Note("(" + what + ") " + text);
         }

@@ -90,7 +90,7 @@ namespace GarriNia.DeviceStandIn
                 case NamedSize.Title: return 24;
                 case NamedSize.Subtitle: return 16;
                 default:
-                    return typeof(InputView).IsAssignableFrom(targetElementType) || typeof(SearchBar).IsAssignableFrom(targetElementType) ? 18 : 14;
+                    return typeof(InputView).IsAssignableFrom(targetElementType) ? 18 : 14;
             }
         }
 
@@ -144,7 +144,7 @@ namespace GarriNia.DeviceStandIn
 
         public override Size ScaledScreenSize
         {
-            get { return CurrentOrientation.IsLandscape() ? new Size(Phone.Height, Phone.Width) : new Size(Phone.Width, Phone.Height); }
+            get { return Phone.ScreenSize; }
         }
 
         public override double ScalingFactor
@@ -214,7 +214,7 @@ namespace GarriNia.DeviceStandIn
 
         static string FilePath
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify), "PropertyStore.forms"); }
+            get { return Path.Combine(Phone.PersonalFolder, "PropertyStore.forms"); }
         }
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
@@ -253,7 +253,7 @@ namespace GarriNia.DeviceStandIn
     {
         static string Full(string path)
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify), "IsolatedStorage", path);
+            return Path.Combine(Phone.PersonalFolder, "IsolatedStorage", path);
         }
 
         public Task CreateDirectoryAsync(string path)
@@ -307,7 +307,7 @@ namespace GarriNia.DeviceStandIn
                 size = Text(button.Text, button.FontSize, double.PositiveInfinity, false);
                 size = new Size(Math.Max(64, size.Width + 32), Math.Max(48, size.Height + 24));
             }
-            else if (view is SearchBar searchBar)
+            else if (view is SearchBar)
             {
                 size = new Size(double.IsInfinity(widthConstraint) ? 200 : widthConstraint, 48);
             }

@@ -41,7 +41,6 @@ namespace GarriNia.DeviceStandIn
         class Node
         {
             public VisualElement Element;
-            public Rectangle Bounds;
             public Rectangle Visible;
             public bool InView;
             public bool Reachable;
@@ -164,7 +163,6 @@ namespace GarriNia.DeviceStandIn
             var node = new Node
             {
                 Element = visual,
-                Bounds = bounds,
                 Visible = Rectangle.Intersect(bounds, clip),
                 InView = Overlaps(bounds, clip),
                 Reachable = Overlaps(bounds, reach),
@@ -472,7 +470,7 @@ namespace GarriNia.DeviceStandIn
 
         static string Tap(Element element)
         {
-            var target = HitTest(element, e => e is Button || e is PlaybackControls || e is InputView || e is SearchBar || e is Picker || e is Switch
+            var target = HitTest(element, e => e is Button || e is PlaybackControls || e is InputView || e is Picker || e is Switch
                 || (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
             if (target == null)
             {
@@ -490,7 +488,7 @@ namespace GarriNia.DeviceStandIn
             {
                 return Toggle(target);
             }
-            if (target is InputView || target is SearchBar || target is Picker)
+            if (target is InputView || target is Picker)
             {
                 Renderers.SetFocus(target, true);
                 return null;
@@ -518,12 +516,6 @@ namespace GarriNia.DeviceStandIn
         static string Type(Element element, string text)
         {
             var visual = element as VisualElement;
-            if (element is SearchBar searchBar)
-            {
-                Renderers.SetFocus(visual, true);
-                searchBar.Text = text;
-                return null;
-            }
             if (element is InputView input)
             {
                 Renderers.SetFocus(visual, true);

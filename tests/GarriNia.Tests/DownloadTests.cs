@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GarriNia.DeviceStandIn;
-using Xamarin.Forms;
 using Xunit;
 
 namespace GarriNia.Tests
@@ -11,7 +10,6 @@ namespace GarriNia.Tests
     // Jobs 10 to 12: downloading, cancelling and removing videos, and the download queue they rest on.
     public class DownloadTests : PhoneTest
     {
-        const string Menu = "IconButton <E957>";
         const string SlowVideo = "cylinder-lubrication";
 
         string VideoFile(string key)
@@ -22,22 +20,7 @@ namespace GarriNia.Tests
         // The video's IsDownloaded column, as the app stores it.
         static string Row(string key)
         {
-            return Phone.Run(() =>
-            {
-                using (var connection = DependencyService.Get<ISQLite>().GetConnection())
-                    return connection.ExecuteScalar<string>("SELECT IsDownloaded FROM tblMedia WHERE MediaKey = ?", key);
-            });
-        }
-
-        static void Network(string kind)
-        {
-            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", kind);
-        }
-
-        static void WaitUntil(Func<bool> done, string what, double seconds = 20)
-        {
-            Assert.True(Until(done, seconds), "Timed out: " + what + "\n" + string.Join("\n", Phone.Screen()));
-            Phone.WaitIdle();
+            return Db(connection => connection.ExecuteScalar<string>("SELECT IsDownloaded FROM tblMedia WHERE MediaKey = ?", key));
         }
 
         [Fact]

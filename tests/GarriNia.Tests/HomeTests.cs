@@ -36,7 +36,7 @@ namespace GarriNia.Tests
             Assert.Equal("Checking the Frame Oil Level", Banner());
             Phone.Swipe("BoxView", "right");
             Assert.Equal("Inspecting Compressor Valves", Banner());
-            Assert.True(Until(() => Banner() == "Checking the Frame Oil Level", 12), "the banner did not turn by itself");
+            WaitUntil(() => Banner() == "Checking the Frame Oil Level", "the banner to turn by itself", 12);
             Phone.Tap("BoxView");
             See("Reading the sight glass, topping up the crankcase");
             See("Other Videos from this Series \"Lubrication Basics\"");
@@ -53,9 +53,9 @@ namespace GarriNia.Tests
             NotSee("No downloaded videos were found on this device");
             See(Removing);
 
-            Phone.Tap("IconButton <E957>");
+            Phone.Tap(Menu);
             Phone.Answer("Download");
-            Assert.True(Until(() => Phone.Run(() => Video(101).IsDownloaded), 20), "the video was not downloaded");
+            WaitUntil(() => Phone.Run(() => Video(101).IsDownloaded), "the download");
             Phone.Tap("Show Downloaded");
             See("Valve Maintenance");
             NotSee(Removing);
@@ -120,7 +120,7 @@ namespace GarriNia.Tests
             Phone.Slide("of 0..100", 0);
             Control("IconButton <EF6E>");
             See("video player: playing");
-            Assert.True(Until(() => Phone.Find("IconButton <EF78>") == null, 10), "the controls did not hide");
+            WaitUntil(() => Phone.Find("IconButton <EF78>") == null, "the controls to hide", 10);
             Phone.Tap("video controls");
             Control("IconButton <EF6F>");
             See("video player: paused");
@@ -145,14 +145,14 @@ namespace GarriNia.Tests
             var before = Phone.Shares.Count;
             Phone.Tap(Removing);
             Phone.Tap("Share");
-            Assert.True(Until(() => Phone.Shares.Count == before + 1, 10), "no share sheet");
+            WaitUntil(() => Phone.Shares.Count == before + 1, "the share sheet", 10);
             Assert.Equal(Removing, Phone.Shares.Last().Title);
             Assert.Equal(RemovingText + "\n\n" + Page("valve-removal"), Phone.Shares.Last().Text);
 
             Phone.Back();
-            Phone.Tap("IconButton <E957>");
+            Phone.Tap(Menu);
             Phone.Answer("Share");
-            Assert.True(Until(() => Phone.Shares.Count == before + 2, 10), "no share sheet");
+            WaitUntil(() => Phone.Shares.Count == before + 2, "the share sheet", 10);
             Assert.Equal("Inspecting Compressor Valves", Phone.Shares.Last().Title);
             Assert.EndsWith("\n\n" + Page("valve-inspection"), Phone.Shares.Last().Text);
         }
@@ -163,12 +163,12 @@ namespace GarriNia.Tests
             SignIn();
             var before = Phone.Shares.Count;
             Phone.Tap(Removing);
-            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", "none");
+            Network("none");
             Phone.Tap("Share");
             See("No Internet Access");
             Phone.Answer("OK");
             Phone.Back();
-            Phone.Tap("IconButton <E957>");
+            Phone.Tap(Menu);
             Phone.Answer("Share");
             See("No Internet Access");
             Assert.Equal(before, Phone.Shares.Count);
@@ -209,13 +209,12 @@ namespace GarriNia.Tests
             return Portal.Url.Replace("api/", "videos/") + key;
         }
 
-        // Taps the player's nth button that shows the text, as the phone's tap on a button does.
+        // Taps the player's nth button that shows the text, bringing the controls back first if they hid.
         static void Control(string text, int nth = 0)
         {
             if (Phone.Find(text) == null)
                 Phone.Tap("video controls");
-            var button = (Button)Phone.Items().Where(i => i.Text == text).ElementAt(nth).Element;
-            Phone.Run(() => ((IButtonController)button).SendClicked());
+            Phone.Tap(text, nth);
         }
 
         // Brings the player's controls back if they hid by themselves.

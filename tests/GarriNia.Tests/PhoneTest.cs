@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using GarriNia.DeviceStandIn;
+using SQLite;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,12 +14,15 @@ namespace GarriNia.Tests
     // Each test starts the app on the stand-in phone in a fresh home folder, against the portal stand-in.
     public abstract class PhoneTest
     {
+        // a list item's menu button
+        protected const string Menu = "IconButton <E957>";
+
         protected readonly string Home = Path.Combine(Path.GetTempPath(), "garrinia-test-" + Guid.NewGuid().ToString("N"));
 
         protected PhoneTest()
         {
             Portal.Start();
-            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", null);
+            Network(null);
         }
 
         protected void StartFirstTime()
@@ -25,11 +30,23 @@ namespace GarriNia.Tests
             Phone.Start(Home);
         }
 
-        // Signs in from a first start and acknowledges the disclaimer: the home page is shown.
-        protected void SignIn(string user = "alice", string password = "valve-123")
+        // From a first start, the walkthrough's close button: the sign-in form is shown.
+        protected void StartAtSignIn()
         {
             StartFirstTime();
             Phone.Tap("<EEBA>");
+        }
+
+        // The phone's network: none, cellular or wifi (null: wifi).
+        protected static void Network(string kind)
+        {
+            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", kind);
+        }
+
+        // Signs in from a first start and acknowledges the disclaimer: the home page is shown.
+        protected void SignIn(string user = "alice", string password = "valve-123")
+        {
+            StartAtSignIn();
             SignInWith(user, password);
             See("Acknowledge");
             Phone.Tap("Acknowledge");
@@ -56,9 +73,26 @@ namespace GarriNia.Tests
             return true;
         }
 
+        protected static void WaitUntil(Func<bool> done, string what, double seconds = 20)
+        {
+            Assert.True(Until(done, seconds), "Timed out: " + what + "\n" + string.Join("\n", Phone.Screen()));
+            Phone.WaitIdle();
+        }
+
+        // A query on the app's database, run on the main thread.
+        protected static T Db<T>(Func<SQLiteConnection, T> query)
+        {
+            return Phone.Run(() =>
+            {
+                using (var connection = DependencyService.Get<ISQLite>().GetConnection())
+                    return query(connection);
+            });
+        }
+
         protected void See(string text, double seconds = 10)
         {
-            Assert.True(Phone.WaitFor(text, seconds), "Not on the screen: " + text + "\n" + string.Join("\n", Phone.Screen()));
+            Assert.True(Until(() => Phone.Find(text) != null, seconds), "Not on the screen: " + text + "\n" + string.Join("\n", Phone.Screen()));
+            Phone.WaitIdle();
         }
 
         protected void NotSee(string text)

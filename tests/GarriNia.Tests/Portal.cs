@@ -27,10 +27,7 @@ namespace GarriNia.Tests
             var dll = Directory.GetFiles(Path.Combine(root.FullName, "stubs", "VideoPortal", "bin"), "VideoPortal.dll", SearchOption.AllDirectories)
                 .OrderByDescending(File.GetLastWriteTimeUtc).First();
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
 
             process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{port}") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill(true);
@@ -53,6 +50,16 @@ namespace GarriNia.Tests
                 }
             }
             throw new TimeoutException("The portal stand-in did not start");
+        }
+
+        // A loopback port that nothing listens on now.
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }

@@ -1,6 +1,4 @@
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using GarriNia.DeviceStandIn;
 using Plugin.Multilingual;
 using Xamarin.Forms;
@@ -28,9 +26,7 @@ namespace GarriNia.Tests
         // The addresses opened after the first `from`, once there are `count` of them (the phone keeps all).
         static string[] UrlsOpened(int from, int count)
         {
-            var watch = Stopwatch.StartNew();
-            while (Phone.OpenedUrls.Count < from + count && watch.Elapsed.TotalSeconds < 10)
-                Thread.Sleep(50);
+            Until(() => Phone.OpenedUrls.Count >= from + count, 10);
             return Phone.OpenedUrls.Skip(from).ToArray();
         }
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using GarriNia.DeviceStandIn;
 using GarriNia.Helpers;
-using Xamarin.Forms;
 using Xunit;
 
 namespace GarriNia.Tests
@@ -17,8 +15,7 @@ namespace GarriNia.Tests
         [Fact]
         public void GoodCredentialsStoreTheVideosAndLeadToTheDisclaimer()
         {
-            StartFirstTime();
-            Phone.Tap("<EEBA>");
+            StartAtSignIn();
             SignInWith("alice", "valve-123");
             See("Acknowledge");
             Assert.Equal(new[] { 101, 102, 103, 105, 106, 107 }, StoredVideoIds());
@@ -28,8 +25,7 @@ namespace GarriNia.Tests
         [Fact]
         public void WrongPasswordBringsLoginFailedAndTheFormBack()
         {
-            StartFirstTime();
-            Phone.Tap("<EEBA>");
+            StartAtSignIn();
             SignInWith("alice", "wrong");
             See("Login Failed");
             Phone.Answer("OK");
@@ -44,16 +40,15 @@ namespace GarriNia.Tests
         {
             using (var portal = new RecordingPortal())
             {
-                StartFirstTime();
-                Phone.Tap("<EEBA>");
-                Environment.SetEnvironmentVariable("GARRINIA_NETWORK", "none");
+                StartAtSignIn();
+                Network("none");
                 Phone.Tap("Sign In");
                 See("No Network Connection");
                 Assert.Empty(portal.Credentials);
                 Assert.Equal("", StoredUser());
 
                 Phone.Answer("Okay");
-                Environment.SetEnvironmentVariable("GARRINIA_NETWORK", "wifi");
+                Network("wifi");
                 Phone.Tap("Sign In");
                 See("Login Failed");
                 Assert.Equal(new[] { "-1:-1" }, portal.Credentials);
@@ -74,8 +69,7 @@ namespace GarriNia.Tests
         [Fact]
         public void DeclineClearsTheCredentialsAndReturnsToSignIn()
         {
-            StartFirstTime();
-            Phone.Tap("<EEBA>");
+            StartAtSignIn();
             SignInWith("bruno", "packing-456");
             See("Decline");
             Phone.Tap("Decline");
@@ -93,12 +87,12 @@ namespace GarriNia.Tests
             See("Lubrication Basics");
             See("Inspecting Compressor Valves");
 
-            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", "none");
+            Network("none");
             Phone.Restart();
             See("Valve Maintenance");
             See("Inspecting Compressor Valves");
 
-            Environment.SetEnvironmentVariable("GARRINIA_NETWORK", "wifi");
+            Network("wifi");
             Phone.Run(() => SecureStorageAccountStore.SaveUser("alice", "old-password").Wait());
             Phone.Restart();
             See("Login Failed");
@@ -124,18 +118,15 @@ namespace GarriNia.Tests
         {
             SignIn();
             // 101 last changed on the portal in 2025, 105 in 2026: only 105 comes again after this date
-            Phone.Run(() =>
-            {
-                Sql("UPDATE tblMedia SET MediaTitle = ? WHERE MediaId IN (101, 105)", "Edited");
-                Phone.App.Properties["LastUpdatedDate"] = "2026-01-01T00:00:00Z";
-            });
+            Db(connection => connection.Execute("UPDATE tblMedia SET MediaTitle = ? WHERE MediaId IN (101, 105)", "Edited"));
+            Phone.Run(() => Phone.App.Properties["LastUpdatedDate"] = "2026-01-01T00:00:00Z");
 
             Assert.True(Load());
             var videos = Phone.Run(() => VideoStore.VideoData.Videos.ToList());
             Assert.Equal(new[] { 101, 102, 103, 105, 106 }, videos.Select(v => v.id).OrderBy(i => i));
             Assert.Equal("Edited", videos.Single(v => v.id == 101).title);
             Assert.Equal("Checking the Frame Oil Level", videos.Single(v => v.id == 105).title);
-            Assert.Equal(new[] { "Edited", "Checking the Frame Oil Level" }, StoredTitles(101, 105));
+            Assert.Equal(new[] { "Edited", "Checking the Frame Oil Level" }, Db(connection => connection.QueryScalars<string>("SELECT MediaTitle FROM tblMedia WHERE MediaId IN (101, 105) ORDER BY MediaId")));
         }
 
         [Fact]
@@ -146,7 +137,7 @@ namespace GarriNia.Tests
             Assert.DoesNotContain(104, Phone.Run(() => VideoStore.VideoData.Videos.Select(v => v.id).ToList()));
 
             // two stored videos, side by side, have expired since they were stored
-            Phone.Run(() => Sql("UPDATE tblMedia SET MediaExpireDate = ? WHERE MediaId IN (102, 103)", DateTime.UtcNow.AddDays(-1).ToString("O")));
+            Db(connection => connection.Execute("UPDATE tblMedia SET MediaExpireDate = ? WHERE MediaId IN (102, 103)", DateTime.UtcNow.AddDays(-1).ToString("O")));
             Assert.True(Load());
             Assert.Equal(new[] { 101, 105, 106 }, Phone.Run(() => VideoStore.VideoData.Videos.Select(v => v.id).OrderBy(i => i).ToList()));
             Assert.Equal(new[] { 101, 105, 106, 107 }, StoredVideoIds());
@@ -167,34 +158,9 @@ namespace GarriNia.Tests
             return task.Result;
         }
 
-        static void Sql(string statement, params object[] args)
-        {
-            using (var conn = DependencyService.Get<ISQLite>().GetConnection())
-            {
-                conn.Execute(statement, args);
-            }
-        }
-
         static List<int> StoredVideoIds()
         {
-            return Phone.Run(() =>
-            {
-                using (var conn = DependencyService.Get<ISQLite>().GetConnection())
-                {
-                    return conn.QueryScalars<int>("SELECT MediaId FROM tblMedia ORDER BY MediaId");
-                }
-            });
-        }
-
-        static List<string> StoredTitles(int first, int second)
-        {
-            return Phone.Run(() =>
-            {
-                using (var conn = DependencyService.Get<ISQLite>().GetConnection())
-                {
-                    return conn.QueryScalars<string>("SELECT MediaTitle FROM tblMedia WHERE MediaId IN (?, ?) ORDER BY MediaId", first, second);
-                }
-            });
+            return Db(connection => connection.QueryScalars<int>("SELECT MediaId FROM tblMedia ORDER BY MediaId"));
         }
 
         static string StoredUser()
@@ -210,10 +176,7 @@ namespace GarriNia.Tests
 
             public RecordingPortal()
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
+                int port = Portal.FreePort();
                 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
                 listener.Start();
                 new Thread(Serve) { IsBackground = true }.Start();

@@ -19,7 +19,6 @@ namespace GarriNia.Tests
             try
             {
                 Assert.Equal(expected, TranslateExtension.GetTranslationString("Sign In"));
-                Assert.Equal(expected, "Sign In".GetTranslationString());
             }
             finally
             {

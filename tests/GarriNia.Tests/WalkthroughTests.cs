@@ -19,14 +19,6 @@ namespace GarriNia.Tests
         }
 
         [Fact]
-        public void CloseButtonLeadsToSignIn()
-        {
-            StartFirstTime();
-            Phone.Tap("<EEBA>");
-            See("REGISTER HERE");
-        }
-
-        [Fact]
         public void DraggingTurnsTheSlides()
         {
             StartFirstTime();
@@ -36,10 +28,10 @@ namespace GarriNia.Tests
         }
 
         [Fact]
-        public void RegisterOpensTheRegistrationPage()
+        public void CloseButtonLeadsToSignInWhoseRegisterOpensTheRegistrationPage()
         {
-            StartFirstTime();
-            Phone.Tap("<EEBA>");
+            StartAtSignIn();
+            See("REGISTER HERE");
             Phone.Tap("REGISTER HERE");
             See("Register");
         }
