@@ -10,7 +10,7 @@ namespace FFImageLoading.Forms
 {
     public class CachedImage : Image
     {
-        public static Task InvalidateCache(ImageSource source, CacheType cacheType, bool removeSimilar = false)
+        public static Task InvalidateCache(ImageSource source, CacheType cacheType, bool removeSimilar)
         {
             var uriSource = source as UriImageSource;
             if (uriSource != null)
@@ -35,8 +35,6 @@ namespace FFImageLoading.Cache
 {
     public enum CacheType
     {
-        Memory,
-        Disk,
-        All
+        Disk
     }
 }

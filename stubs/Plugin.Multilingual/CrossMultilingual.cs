@@ -8,15 +8,10 @@ namespace Plugin.Multilingual
 {
     public static class CrossMultilingual
     {
-        public static IMultilingual Current { get; } = new Multilingual();
+        public static Multilingual Current { get; } = new Multilingual();
     }
 
-    public interface IMultilingual
-    {
-        CultureInfo CurrentCultureInfo { get; set; }
-    }
-
-    class Multilingual : IMultilingual
+    public class Multilingual
     {
         public CultureInfo CurrentCultureInfo { get; set; } = CultureInfo.CurrentUICulture;
     }

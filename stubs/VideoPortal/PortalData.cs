@@ -13,7 +13,6 @@ namespace VideoPortal
         {
             var options = new JsonSerializerOptions
             {
-                PropertyNameCaseInsensitive = true,
                 ReadCommentHandling = JsonCommentHandling.Skip
             };
             return JsonSerializer.Deserialize<PortalData>(File.ReadAllText(path), options);

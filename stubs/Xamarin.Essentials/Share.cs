@@ -19,6 +19,7 @@ namespace Xamarin.Essentials
         }
     }
 
+    // The app is compiled against the package, where Title belongs to this base class.
     public abstract class ShareRequestBase
     {
         public string Title { get; set; }
