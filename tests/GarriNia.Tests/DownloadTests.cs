@@ -23,6 +23,16 @@ namespace GarriNia.Tests
             return Db(connection => connection.ExecuteScalar<string>("SELECT IsDownloaded FROM tblMedia WHERE MediaKey = ?", key));
         }
 
+        // Once the slow video's transfer has begun, cancel stops it: no ring, no partial file, not stored as downloaded.
+        void CancelTheSlowTransfer(Action cancel)
+        {
+            WaitUntil(() => File.Exists(VideoFile(SlowVideo)), "the slow transfer to start");
+            cancel();
+            NotSee("progress ring");
+            WaitUntil(() => !File.Exists(VideoFile(SlowVideo)), "the partial file to go");
+            Assert.NotEqual("true", Row(SlowVideo));
+        }
+
         [Fact]
         public void DownloadsOneVideoFromTheMenuAndTheDetailPageAndKeepsItAfterARestart()
         {
@@ -87,12 +97,11 @@ namespace GarriNia.Tests
             Phone.Tap(Menu, 3); // the slow video, second in "Lubrication Basics"
             Phone.Answer("Download");
             See("progress ring");
-            WaitUntil(() => File.Exists(VideoFile(SlowVideo)), "the transfer to start");
-            Phone.Tap(Menu, 3);
-            Phone.Answer("Cancel Download");
-            NotSee("progress ring");
-            WaitUntil(() => !File.Exists(VideoFile(SlowVideo)), "the partial file to go");
-            Assert.NotEqual("true", Row(SlowVideo));
+            CancelTheSlowTransfer(() =>
+            {
+                Phone.Tap(Menu, 3);
+                Phone.Answer("Cancel Download");
+            });
         }
 
         [Fact]
@@ -101,12 +110,11 @@ namespace GarriNia.Tests
             SignIn();
             Phone.Tap("Download All", 2); // "Lubrication Basics", with the slow video
             See("Cancel All");
-            WaitUntil(() => File.Exists(VideoFile(SlowVideo)), "the slow transfer to start");
-            Phone.Tap("Cancel All");
-            NotSee("Cancel All");
-            NotSee("progress ring");
-            WaitUntil(() => !File.Exists(VideoFile(SlowVideo)), "the partial file to go");
-            Assert.NotEqual("true", Row(SlowVideo));
+            CancelTheSlowTransfer(() =>
+            {
+                Phone.Tap("Cancel All");
+                NotSee("Cancel All");
+            });
 
             Phone.Tap("Download All"); // "Valve Maintenance"
             See("Remove All", 20);
