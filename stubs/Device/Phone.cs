@@ -37,6 +37,10 @@ namespace GarriNia.DeviceStandIn
         internal static readonly List<string> emails = new List<string>();
         internal static readonly List<string> openedUrls = new List<string>();
 
+        // The launch that the running code belongs to, flowing with its awaits, tasks and threads.
+        static readonly AsyncLocal<int> launch = new AsyncLocal<int>();
+        static int launches;
+
         // Set when the shown page, an alert or a note changes; the text screen clears it.
         internal static bool Changed;
 
@@ -56,6 +60,12 @@ namespace GarriNia.DeviceStandIn
         public static Application App
         {
             get { return app; }
+        }
+
+        // Work that a quit app left running, which a phone ends with the app's process.
+        internal static bool IsFromQuitApp
+        {
+            get { return launch.Value != launches; }
         }
 
         // Starts the platform (once per process) and the app, with HOME at home when it is given.
@@ -375,6 +385,7 @@ namespace GarriNia.DeviceStandIn
                 shownPages = new List<Page>();
                 IsLandscape = false;
                 Xamarin.Forms.Device.Info.CurrentOrientation = DeviceOrientation.Portrait;
+                launch.Value = ++launches;
                 app = new App();
                 app.DescendantAdded += (sender, e) => Renderers.AttachTree(e.Element);
                 Renderers.AttachTree(app);
@@ -475,13 +486,13 @@ namespace GarriNia.DeviceStandIn
 
         static void Open(Page page, Alert alert)
         {
-            // a quit app's pages show no more alerts
+            // a quit app, its pages and the work it left running show no more alerts
             Element root = page;
             while (root.Parent != null)
             {
                 root = root.Parent;
             }
-            if (root is Application && root != app)
+            if (root is Application && root != app || IsFromQuitApp)
             {
                 return;
             }

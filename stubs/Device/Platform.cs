@@ -45,6 +45,11 @@ namespace GarriNia.DeviceStandIn
 
         public void BeginInvokeOnMainThread(Action action)
         {
+            // what a quit app left running reaches no main thread
+            if (Phone.IsFromQuitApp)
+            {
+                return;
+            }
             loop.Post(action);
         }
 
