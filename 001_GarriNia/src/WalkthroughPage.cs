@@ -171,12 +171,13 @@ namespace GarriNia
             var screenWidth = Math.Min(Constants.DEVICE_WIDTH, Constants.DEVICE_HEIGHT);
             var xVel = (e as DragEventArgs).DragPosition.X;
             currentTranslationX = imageStack.TranslationX;
-            double translation = Math.Abs(((currentTranslationX - screenWidth) % (screenWidth*2)));
+            //the page whose dot is lit, and how far the strip was dragged left of it
+            int index = dotList.FindIndex(dot => dot.BackgroundColor == tintColor);
+            double translation = -currentTranslationX - index * (screenWidth * 2);
             
-            var displayNext = translation > screenWidth * 1.4;
-            var displayPrevious = translation < screenWidth * .6;
+            var displayNext = translation > screenWidth * .4;
+            var displayPrevious = translation < -screenWidth * .4;
 
-            int index = (int)Math.Round((-currentTranslationX) / (screenWidth * 2));
             if (index != 0 && (xVel > 500 || displayPrevious))
             {
                 OnBackClicked(this, EventArgs.Empty);

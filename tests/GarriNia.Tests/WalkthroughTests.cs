@@ -1,4 +1,5 @@
 using GarriNia.DeviceStandIn;
+using Xamarin.Forms;
 using Xunit;
 
 namespace GarriNia.Tests
@@ -25,6 +26,29 @@ namespace GarriNia.Tests
             for (int i = 0; i < 6; i++)
                 Phone.Swipe("SwipableAbsoluteLayout", "left");
             See("Done");
+        }
+
+        [Fact]
+        public void ASlowDragOfMoreThanAScreenTurnsOneSlide()
+        {
+            StartFirstTime();
+            See("Next");
+            DragSlowlyLeft(540);
+            DragSlowlyLeft(720);
+            for (int i = 0; i < 4; i++)
+                Phone.Tap("Next");
+            See("Done");
+        }
+
+        // Drags the slides left by that many units and lets go without speed.
+        static void DragSlowlyLeft(double distance)
+        {
+            Phone.Run(() =>
+            {
+                var layout = (SwipableAbsoluteLayout)((ContentPage)Phone.App.MainPage).Content;
+                layout.Drag((float)-distance, 0);
+                layout.DragStopped(0, 0);
+            });
         }
 
         [Fact]
