@@ -354,7 +354,7 @@ namespace GarriNia
         }
         void GenerateTagResults(string search)
         {
-            List<VideoModel> foundTags = VideoStore.VideoData.Videos.Where(v => v.tags.ToUpper().Contains(search.ToUpper())).ToList();
+            List<VideoModel> foundTags = VideoStore.VideoData.Videos.Where(v => v.tags.Split(',').Any(tag => tag.ToUpper().Contains(search.ToUpper()))).ToList();
             if (onlyShowDownloaded)
             {
                 foundTags = foundTags.Where(v => v.IsDownloaded).ToList();

@@ -48,6 +48,8 @@ namespace GarriNia.Tests
             See("Titles Containing");
             SearchFor("turbine");
             See("No videos were found with the phrase \"turbine\"");
+            SearchFor("s,in"); // "valves,installation" holds it only across the comma
+            See("No videos were found with the phrase \"s,in\"");
             Phone.Tap("Cancel");
             See("Show Downloaded");
             NotSee("Cancel");
