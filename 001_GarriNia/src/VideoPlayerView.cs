@@ -189,6 +189,7 @@ namespace GarriNia
                     // failure alert below uses MainPage.
                     Application.Current.MainPage.Navigation.NavigationStack[0].DisplayAlert("No Network Connection", "Please try again when you have either network or Wifi connection.", Helpers.TranslateExtension.GetTranslationString("OK"));
                 });
+                return;
             }
             else if (!v.IsDownloaded && !DependencyService.Get<IMediaService>().IsUrlReachable(v.sourceUrl))
             {
@@ -207,8 +208,8 @@ namespace GarriNia
                     return;
                 }
             }
-            // Every other branch above reaches this update, which runs on the main thread, resets
-            // isPlaying and takes totalPlaybackTime from durationSeconds.
+            // A downloaded, reachable or freshly linked video reaches this update, which runs on the
+            // main thread, resets isPlaying and takes totalPlaybackTime from durationSeconds.
             Device.BeginInvokeOnMainThread(() =>
             {
                 source = v.sourceUrl;

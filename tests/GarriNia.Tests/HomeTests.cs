@@ -127,9 +127,16 @@ namespace GarriNia.Tests
         }
 
         [Fact]
-        public void VideoThePortalRefusesBringsVideoUnavailable()
+        public void VideoWithoutNetworkOrThatThePortalRefusesBringsAnAlertAndStaysUnloaded()
         {
             SignIn();
+            Network("none");
+            Phone.Tap(Removing);
+            See("No Network Connection");
+            See("video player: empty");
+            Phone.Answer("OK");
+            Phone.Back();
+            Network(null);
             Phone.Run(() => Video(102).key = "no-such-video");
             Phone.Tap(Removing);
             See("Video Unavailable");
@@ -163,6 +170,7 @@ namespace GarriNia.Tests
             SignIn();
             var before = Phone.Shares.Count;
             Phone.Tap(Removing);
+            See("video player: paused"); // the player has its source before the network goes
             Network("none");
             Phone.Tap("Share");
             See("No Internet Access");
