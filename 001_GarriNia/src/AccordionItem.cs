@@ -45,7 +45,7 @@ namespace GarriNia
             headerStack.GestureRecognizers.Add(tapGestureRecognizer);
             AccordionContent = new ContentView {
                 IsVisible = false,
-                Content = new Label { Text = "Content goes here" }
+                Content = new StackLayout { Children = { new Label { Text = "Content goes here" } } }
             };
             BottomSeparator = new BoxView
             {
