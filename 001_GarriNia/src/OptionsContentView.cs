@@ -134,6 +134,7 @@ namespace GarriNia
             {
                 Children = {
                     LanguagePickerLayout,
+                    languageAccordion,
                     new Label
                     {
                         Text = "Evtalin Tech-Tip Videos - V" + DependencyService.Get<IInfoService>().AppVersionName,
