@@ -190,7 +190,7 @@ namespace GarriNia {
 			int iminutes = ((int)currentSeconds % 3600) / 60;
 			int iseconds = ((int)currentSeconds % 3600) % 60;
 
-			playbackTime.Text = (ihours > 0 ? ihours + ":" : "") + (iminutes > 0 ? iminutes + ":" : "0:") + (iseconds < 10 ? "0" + iseconds : iseconds + "");
+			playbackTime.Text = (ihours > 0 ? ihours + ":" : "") + (ihours > 0 ? iminutes.ToString("D2") + ":" : iminutes + ":") + (iseconds < 10 ? "0" + iseconds : iseconds + "");
 		}
 
 		public void UpdateDurationTime(double totalSeconds){
@@ -198,7 +198,7 @@ namespace GarriNia {
 			int ihours = (int)totalSeconds / 3600;
 			int iminutes = ((int)totalSeconds % 3600) / 60;
 			int iseconds = ((int)totalSeconds % 3600) % 60;
-			totalPlaybackTime.Text = (ihours > 0 ? ihours + ":" : "") + (iminutes > 0 ? iminutes + ":" : "0:") + (iseconds < 10 ? "0" + iseconds : iseconds + "");
+			totalPlaybackTime.Text = (ihours > 0 ? ihours + ":" : "") + (ihours > 0 ? iminutes.ToString("D2") + ":" : iminutes + ":") + (iseconds < 10 ? "0" + iseconds : iseconds + "");
 		}
 
 		void OnTimeSliderValueChanged(object sender, EventArgs e){

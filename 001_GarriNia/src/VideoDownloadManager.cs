@@ -89,7 +89,18 @@ namespace GarriNia
                 }
                 Task.Run(async () =>
                    {
-                       fileManager.DownloadFile(new Uri(video.sourceUrl), video);
+                       try
+                       {
+                           fileManager.DownloadFile(new Uri(video.sourceUrl), video);
+                       }
+                       catch (Exception)
+                       {
+                           Device.BeginInvokeOnMainThread(() =>
+                           {
+                               video.IsDownloading = false;
+                               OnDownloadFailed(video, EventArgs.Empty);
+                           });
+                       }
                    });
             }
         }
@@ -99,6 +110,7 @@ namespace GarriNia
             Device.BeginInvokeOnMainThread(() =>
             {
                 VideoModel video = sender as VideoModel;
+                video.DownloadComplete -= OnVideoDownloadComplete;
                 currentlyDownloading.Remove(video);
 
                 if (currentlyDownloading.Count == 0 && downloadQueue.Count == 0)

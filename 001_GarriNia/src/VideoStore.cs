@@ -122,6 +122,8 @@ namespace GarriNia {
                 } catch(TaskCanceledException) {
                     if (Settings.LastLoginDate != string.Empty)
                         success = true;
+                    else
+                        success = false;
                 }
             }
             return success;

@@ -68,7 +68,7 @@ namespace GarriNia.Views
 				{
 					ShowAllButtonStack.IsVisible = true;
 					ShowAllButton.Text = TranslateExtension.GetTranslationString("Show All");
-					Margin = new Thickness(0);
+					VideoListStack.Margin = new Thickness(0);
 				}
 			}
 		}
@@ -114,7 +114,7 @@ namespace GarriNia.Views
 				}
 			}
 
-			if (numDownloaded == items.Count)
+			if (totalVideos > 0 && numDownloaded == totalVideos)
 			{
 				downloadAllButtonLabel.Text = TranslateExtension.GetTranslationString("Remove All");
 				DownloadAllIcon.IsVisible = false;
