@@ -109,7 +109,7 @@ namespace GarriNia.Droid
 			label.Typeface = font;
             //calculate the max lines we can draw in the given height
             int lineRows = (int)Math.Floor(parent.HeightRequest / (parent.FontSize*1.5));
-			if(parent.AutoSize)
+			if(parent.AutoSize && parent.HeightRequest >= 0)
 			{
 				label.SetMaxLines(lineRows);
 			}

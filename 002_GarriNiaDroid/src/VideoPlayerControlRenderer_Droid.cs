@@ -16,6 +16,7 @@ namespace GarriNia.Droid
     {
 		VideoView player;
 		VideoPlayerView parent;
+		bool disposed;
 		public VideoPlayerControlRenderer_Droid()
         {
             player = new VideoView(Context);
@@ -69,7 +70,7 @@ namespace GarriNia.Droid
 
 				parent.TimeChangeRequested += (sender, ev) => {
 					double time = (ev as Xamarin.Forms.ValueChangedEventArgs).NewValue;
-					int newVal = (int)time*1000;
+					int newVal = (int)(time*1000);
 					bool canSeek = player.CanSeekForward();
 
 					if (canSeek)
@@ -87,6 +88,9 @@ namespace GarriNia.Droid
 
 				Device.StartTimer(TimeSpan.FromMilliseconds(500), () =>
 				{
+					// the page is closed: stop, so the timer no longer holds the player and its element
+					if (disposed)
+						return false;
 					if (parent.totalPlaybackTime <= 0)
 					{
 						parent.totalPlaybackTime = player.Duration / 1000;
@@ -103,5 +107,11 @@ namespace GarriNia.Droid
 				SetNativeControl(innerLayout);
             }
         }
+
+		protected override void Dispose(bool disposing)
+		{
+			disposed = true;
+			base.Dispose(disposing);
+		}
     }
 }
