@@ -353,6 +353,8 @@ namespace GarriNia.DeviceStandIn
             CultureInfo.DefaultThreadCurrentUICulture = culture;
             CultureInfo.CurrentCulture = culture;
             CultureInfo.CurrentUICulture = culture;
+            // the app's texts start in it, even where the plugin was read before the phone started
+            Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo = culture;
         }
 
         // A new App, as MainActivity's LoadApplication makes it; the one before is put to sleep and dropped.
