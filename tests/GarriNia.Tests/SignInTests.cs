@@ -173,6 +173,7 @@ namespace GarriNia.Tests
         {
             readonly HttpListener listener = new HttpListener();
             readonly List<string> credentials = new List<string>();
+            volatile bool closed;
 
             public RecordingPortal()
             {
@@ -204,7 +205,7 @@ namespace GarriNia.Tests
                         context.Response.Close();
                     }
                 }
-                catch (Exception) when (!listener.IsListening)
+                catch (Exception) when (closed)
                 {
                 }
             }
@@ -212,6 +213,7 @@ namespace GarriNia.Tests
             public void Dispose()
             {
                 Environment.SetEnvironmentVariable("GARRINIA_API_URL", Portal.Url);
+                closed = true;
                 listener.Close();
             }
         }
