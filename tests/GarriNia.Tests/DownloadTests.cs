@@ -184,6 +184,7 @@ namespace GarriNia.Tests
             SignIn();
             Phone.Run(() => VideoStore.VideoData.Videos.First(v => v.key == "valve-removal").key = "no-such-video");
             Phone.Tap("Removing and Installing Valves");
+            See("Video Unavailable");
             Phone.Answer("OK");
             Phone.Tap("Download");
             See("Download Failed", 20);
