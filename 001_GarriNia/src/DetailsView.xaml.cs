@@ -23,7 +23,7 @@ namespace GarriNia
             InitializeTapGestures();
 
             containingSeries = new VideoSeriesModel();
-            ProgessIndicator.DownloadFinished += (sender, e) =>
+            progressIndicator.DownloadFinished += (sender, e) =>
             {
                 progressStack.IsVisible = true;
                 progressStack.FadeTo(1, 200);
@@ -99,7 +99,7 @@ namespace GarriNia
                         return;
                 }
 
-                ProgessIndicator.progress = 0;
+                progressIndicator.progress = 0;
                 progressStack.IsVisible = true;
                 progressStack.Opacity = 1;
                 progressLabel.Text = "";
@@ -129,7 +129,7 @@ namespace GarriNia
                 progressStack.FadeTo(0, 200);
                 progressStack.IsVisible = false;
 
-                ProgessIndicator.Reset(false);
+                progressIndicator.Reset(false);
 
                 downloadLabel.Text = "Download".GetTranslationString();
                 removeIcon.IsVisible = false;
@@ -144,7 +144,7 @@ namespace GarriNia
 
             if (!video.IsDownloaded)
             {
-                ProgessIndicator.Reset(false);
+                progressIndicator.Reset(false);
                 progressStack.IsVisible = false;
                 progressStack.Opacity = 0;
                 downloadLabel.Text = "Download".GetTranslationString();
@@ -183,7 +183,7 @@ namespace GarriNia
             #region labels and buttons
             if (v.IsDownloaded)
             {
-                ProgessIndicator.FinishDownloading();
+                progressIndicator.FinishDownloading();
                 progressStack.Opacity = 1;
                 progressStack.IsVisible = true;
                 progressLabel.Text = "On Device".GetTranslationString();
@@ -203,7 +203,7 @@ namespace GarriNia
             }
             else
             {
-                ProgessIndicator.Reset(false);
+                progressIndicator.Reset(false);
                 progressStack.IsVisible = false;
                 progressStack.Opacity = 0;
                 downloadLabel.Text = "Download".GetTranslationString();

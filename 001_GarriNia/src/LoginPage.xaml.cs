@@ -18,9 +18,9 @@ namespace GarriNia
             InitializeComponent();
             LoginButton.Clicked += OnLoginClicked;
             NavigationPage.SetHasNavigationBar(this, false);
-            var gesture_3 = new TapGestureRecognizer();
-            gesture_3.Tapped += OnRegisterTapped;
-            registerLabel.GestureRecognizers.Add(gesture_3);
+            var registerTapGesture = new TapGestureRecognizer();
+            registerTapGesture.Tapped += OnRegisterTapped;
+            registerLabel.GestureRecognizers.Add(registerTapGesture);
         }
 
         public async void OnLoginClicked(object sender, EventArgs e)

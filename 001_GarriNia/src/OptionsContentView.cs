@@ -35,7 +35,7 @@ namespace GarriNia
             #endregion
 
 
-            AccordionItem languageAccordion = new AccordionItem(TranslateExtension.GetTranslationString("Display Options"));
+            AccordionItem displayOptionsAccordion = new AccordionItem(TranslateExtension.GetTranslationString("Display Options"));
 
             horizontalDisplaySwitch = new Switch
             {
@@ -84,7 +84,7 @@ namespace GarriNia
                     verticalLayout
                 }
             };
-            languageAccordion.SetAccordionContent(layout);
+            displayOptionsAccordion.SetAccordionContent(layout);
 
             //set Display Option Switch to Rights position
             if (Application.Current.Properties.ContainsKey("VideoListOrientation") && Application.Current.Properties["VideoListOrientation"].ToString() == "VERTICAL")
@@ -134,7 +134,7 @@ namespace GarriNia
             {
                 Children = {
                     LanguagePickerLayout,
-                    languageAccordion,
+                    displayOptionsAccordion,
                     new Label
                     {
                         Text = "Evtalin Tech-Tip Videos - V" + DependencyService.Get<IInfoService>().AppVersionName,
@@ -150,10 +150,10 @@ namespace GarriNia
 
             if (Device.RuntimePlatform != "Android")
             {
-                languageAccordion.Expand();
+                displayOptionsAccordion.Expand();
             }
             else {
-                languageAccordion.IsVisible = false;
+                displayOptionsAccordion.IsVisible = false;
             }
         }
 

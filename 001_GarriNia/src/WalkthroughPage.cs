@@ -157,8 +157,8 @@ namespace GarriNia
             var screenWidth = Math.Min(Constants.DEVICE_WIDTH, Constants.DEVICE_HEIGHT);
 
             double translation = currentTranslationX + dragEvent.DragPosition.X;
-            double deviceWidth = 7 * screenWidth + (6 * screenWidth);
-            if (translation <= screenWidth && translation >= -deviceWidth)
+            double stripWidth = 7 * screenWidth + (6 * screenWidth);
+            if (translation <= screenWidth && translation >= -stripWidth)
             {
                 imageStack.TranslationX = translation;
                 int index = (int)Math.Round((-translation) / (screenWidth * 2));
