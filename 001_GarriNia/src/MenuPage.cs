@@ -71,7 +71,7 @@ namespace GarriNia
         {
             IsShowing = true;
 
-            var duration = (uint)200;
+            uint duration = 200;
             var easing = Easing.SinIn;
 
             var mc = menuContent.Content as IMenuContent;
@@ -81,23 +81,23 @@ namespace GarriNia
 				backButton.AnimateToX();
 
                 IsVisible = true;
-                var task0 = colorMask.FadeTo(0, duration / 2 , easing);
-				var task = colorMask.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, screenHeight - toolbarHeight), duration, easing);
-				var task3 = toolbar.FadeTo(1, duration, easing);
-				var task2 = menuStack.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, screenHeight - toolbarHeight), duration, easing);
-				var task4 = menuStack.FadeTo(1, duration, easing);
-                var task5 = menuOptions.TranslateTo(0, 0, duration, easing);
+                colorMask.FadeTo(0, duration / 2 , easing);
+				colorMask.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, screenHeight - toolbarHeight), duration, easing);
+				toolbar.FadeTo(1, duration, easing);
+				menuStack.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, screenHeight - toolbarHeight), duration, easing);
+				menuStack.FadeTo(1, duration, easing);
+                menuOptions.TranslateTo(0, 0, duration, easing);
 
                 mc.Show();
 			} 
 			else
 			{
 				backButton.AnimateToX();
-				duration = (uint)200;
+				duration = 200;
 
 				IsVisible = true;
 
-				var task0 = this.FadeTo(1, duration, easing);
+				this.FadeTo(1, duration, easing);
 				menuStack.TranslateTo(0, 0, duration);
 			}
         }
@@ -106,7 +106,7 @@ namespace GarriNia
         {
             IsShowing = false;
 
-            var duration = (uint)333;
+            uint duration = 333;
             var easing = Easing.SinOut;
 
             var mc = menuContent.Content as IMenuContent;
@@ -118,11 +118,11 @@ namespace GarriNia
 
             if (Device.RuntimePlatform == Device.iOS)
 			{
-				var task3 = toolbar.FadeTo(0, duration, easing);
-				var task4 = menuStack.FadeTo(0, duration, easing);
+				toolbar.FadeTo(0, duration, easing);
+				menuStack.FadeTo(0, duration, easing);
 
-				var task = colorMask.FadeTo(1, duration * 2 / 3, easing);
-				var task1 = colorMask.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, 0), duration, easing);
+				colorMask.FadeTo(1, duration * 2 / 3, easing);
+				colorMask.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, 0), duration, easing);
 				await menuStack.LayoutTo(new Rectangle(0, toolbarHeight, screenWidth, 0), duration, easing);
 
 				IsVisible = false;
@@ -132,8 +132,8 @@ namespace GarriNia
 			} 
 			else
 			{
-				duration = (uint)200;
-				var task1 = menuStack.TranslateTo(0, 75, duration);
+				duration = 200;
+				menuStack.TranslateTo(0, 75, duration);
 				await this.FadeTo(0, duration);
 
                 IsVisible = false;
