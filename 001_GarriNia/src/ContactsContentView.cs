@@ -693,9 +693,8 @@ namespace GarriNia
         {
             StackLayout layout = this.Content as StackLayout;
 
-            foreach(View item in layout.Children)
+            foreach(View v in layout.Children)
             {
-                VisualElement v = (VisualElement)item;
                 AccordionItem ai = v as AccordionItem;
                 v.TranslationX = -25;
                 v.Opacity = 0;
@@ -705,9 +704,8 @@ namespace GarriNia
                     StackLayout accordion = ai.AccordionContent.Content as StackLayout;
                     foreach (View view in accordion.Children)
                     {
-                        VisualElement ve = (VisualElement)view;
-                        ve.TranslationX = -25;
-                        ve.Opacity = 0;
+                        view.TranslationX = -25;
+                        view.Opacity = 0;
                     }
                 }
             }

@@ -36,7 +36,7 @@ namespace GarriNia
         {
             if (Device.OS == TargetPlatform.Android)
             {
-                int selectedIndex = (int)segmentedControl.selected;
+                int selectedIndex = segmentedControl.selected;
                 double totalTranslate = (selectedIndex * Constants.DEVICE_WIDTH) * 0.5;
                 double totalSpacing = (Constants.DEVICE_WIDTH * 0) * selectedIndex;
                 underline.TranslateTo((totalTranslate + totalSpacing), 0, 200, Easing.CubicOut);
@@ -48,13 +48,13 @@ namespace GarriNia
 
         public string GetSelectedTitle()
         {
-            int selected = (int)segmentedControl.selected;
+            int selected = segmentedControl.selected;
             return segmentedControl.items[selected];
         }
 
         public int GetSelectedIndex()
         {
-            return (int)segmentedControl.selected;
+            return segmentedControl.selected;
         }
 
         public void Disable()

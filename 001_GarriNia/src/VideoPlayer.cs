@@ -321,11 +321,10 @@ namespace GarriNia
 		internal void SetVideo(VideoModel v) {
 			if (video != null) {
 				const string eventName = "VIDEO: ";
-				var curVideo = video;
-				var length = videoPlayerView.currentPlaybackTime / curVideo.durationSeconds;
+				var length = videoPlayerView.currentPlaybackTime / video.durationSeconds;
                 var percentage = Math.Round(length, 1) * 100;
 
-				Analytics.TrackEvent(eventName + curVideo.title, new System.Collections.Generic.Dictionary<string, string>
+				Analytics.TrackEvent(eventName + video.title, new System.Collections.Generic.Dictionary<string, string>
 					{ 
 						{ "Completion Percentage", percentage + "%"} 
 					}

@@ -139,10 +139,8 @@ namespace GarriNia.Views
 			{
 				int numShown = 0;
 
-				foreach (View item in VideoListStack.Children)
+				foreach (VideoListItem listItem in VideoListStack.Children)
 				{
-					var listItem = (VideoListItem)item;
-
 					if (listItem.IsVisible)
 					{
 						numShown++;
@@ -272,14 +270,12 @@ namespace GarriNia.Views
 		/// <summary>
 		/// Shows the loading animation while a video is downloading
 		/// </summary>
-		/// <param name="series">List of videos in a series</param>
-		void AnimateIsDownloading(List<VideoModel> series)
+		/// <param name="videos">List of videos in a series</param>
+		void AnimateIsDownloading(List<VideoModel> videos)
 		{
 			Device.StartTimer(TimeSpan.FromMilliseconds(500), () =>
 			{
-				var videoList = series;
-
-				foreach (VideoModel video in videoList)
+				foreach (VideoModel video in videos)
 				{
 					if (!video.IsDownloaded && video.IsDownloading)
 					{
