@@ -103,8 +103,8 @@ namespace GarriNia
                 {
                     Padding = new Thickness(0),
                     HasShadow = false,
-                    WidthRequest = 10,
-                    HeightRequest = 10,
+                    WidthRequest = DOT_SIZE,
+                    HeightRequest = DOT_SIZE,
                     CornerRadius = 5,
                     BackgroundColor = dotInactiveBackground,
                     OutlineColor = Color.FromHex("888888"),
@@ -253,7 +253,7 @@ namespace GarriNia
                         if (i == 0)
                         {
                             backButton.FadeTo(1, 250);
-backButton.IsEnabled = true;
+                            backButton.IsEnabled = true;
                         }
                         else
                         if(i == 5)
