@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GarriNia.Tests
 {
-    // Jobs 10 to 12: downloading, cancelling and removing videos, and the download queue they rest on.
+    // Downloading, cancelling and removing videos, and the download queue they rest on.
     public class DownloadTests : PhoneTest
     {
         const string SlowVideo = "cylinder-lubrication";
