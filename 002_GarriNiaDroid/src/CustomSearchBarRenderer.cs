@@ -26,28 +26,28 @@ namespace GarriNia.Droid
 				Android.Views.View v = LayoutInflater.From(global::Xamarin.Forms.Forms.Context).Inflate(Resource.Layout.CustomSearchbar, null, false);
 
 				// Get our buttons from Layout
-				Android.Widget.Button downButton = v.FindViewById<Android.Widget.Button>(Resource.Id.searchSubMode);
-				Android.Widget.Button upButton = v.FindViewById<Android.Widget.Button>(Resource.Id.storageSubMode);
+				Android.Widget.Button allVideosButton = v.FindViewById<Android.Widget.Button>(Resource.Id.searchSubMode);
+				Android.Widget.Button onDeviceButton = v.FindViewById<Android.Widget.Button>(Resource.Id.storageSubMode);
 
 				//set text
-				downButton.Text = TranslateExtension.GetTranslationString("All Videos");
-				upButton.Text = "On Device";
+				allVideosButton.Text = TranslateExtension.GetTranslationString("All Videos");
+				onDeviceButton.Text = "On Device";
 
 				//Set Width
-				downButton.SetWidth((int)Constants.DEVICE_WIDTH/2);
-				upButton.SetWidth((int)Constants.DEVICE_WIDTH/2);
+				allVideosButton.SetWidth((int)Constants.DEVICE_WIDTH/2);
+				onDeviceButton.SetWidth((int)Constants.DEVICE_WIDTH/2);
 
 				// Register our listeners
-				downButton.Click += (sender, ex) => {
-					upButton.SetTextColor(GreyTextColor);
-					downButton.SetTextColor(EvtalinNavy);
+				allVideosButton.Click += (sender, ex) => {
+					onDeviceButton.SetTextColor(GreyTextColor);
+					allVideosButton.SetTextColor(EvtalinNavy);
 					segmentedControl.SelectItem(0);
 					Element.SelectionChanged();
 				};
 
-				upButton.Click += (sender, ex) => {
-					downButton.SetTextColor(GreyTextColor);
-					upButton.SetTextColor(EvtalinNavy);
+				onDeviceButton.Click += (sender, ex) => {
+					allVideosButton.SetTextColor(GreyTextColor);
+					onDeviceButton.SetTextColor(EvtalinNavy);
 					segmentedControl.SelectItem(1);
 					Element.SelectionChanged();
 				};
