@@ -172,12 +172,11 @@ namespace GarriNia
                     if (await Application.Current.MainPage.DisplayAlert(TranslateExtension.GetTranslationString("Are You Sure"), TranslateExtension.GetTranslationString("Changing Languages Message"), TranslateExtension.GetTranslationString("Yes"), TranslateExtension.GetTranslationString("No")))
                     {
                         MessagingCenter.Send<OptionsContentView, CultureInfo>(this, "LanguageChanged", selectedCulture);
-                        var language_changed = "Language Changed";
                         var language_properties = new Dictionary<string, string>
                         {
                             { "Change", currentCulture.TwoLetterISOLanguageName + " -> " + selectedCulture.TwoLetterISOLanguageName }
                         };
-                        Analytics.TrackEvent(language_changed, language_properties);
+                        Analytics.TrackEvent("Language Changed", language_properties);
                     }
                     else
                     {
@@ -202,12 +201,11 @@ namespace GarriNia
             {
                 horizontalDisplaySwitch.IsToggled = false;
 
-                var video_orientation = "Video List Orientation Changed";
                 var video_properties = new Dictionary<string, string>
                 {
                     { "Orientation", "Vertical" }
                 };
-                Analytics.TrackEvent(video_orientation, video_properties);
+                Analytics.TrackEvent("Video List Orientation Changed", video_properties);
                 Application.Current.Properties["VideoListOrientation"] = "VERTICAL";
             }
             else
@@ -215,13 +213,11 @@ namespace GarriNia
                 horizontalDisplaySwitch.IsToggled = true;
 
                 Application.Current.Properties["VideoListOrientation"] = "HORIZONTAL";
-                var video_orientation = "Video List Orientation Changed";
-              
                 var video_properties = new Dictionary<string, string>
                 {
                     { "Orientation", "Horizontal" }
                 };
-                Analytics.TrackEvent(video_orientation, video_properties);
+                Analytics.TrackEvent("Video List Orientation Changed", video_properties);
             }
 
             Application.Current.SavePropertiesAsync();
